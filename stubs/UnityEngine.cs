@@ -187,7 +187,7 @@ namespace UnityEngine
         public Transform parent { get; private set; }
 
         /// <summary>Keeps the local position, rotation and scale, as worldPositionStays false does.</summary>
-        public void SetParent(Transform p, bool worldPositionStays) => parent = p;
+        public void SetParent(Transform padre, bool worldPositionStays) => parent = padre;
 
         /// <summary>Local to world: scale, then rotation, then position, then the parent's.</summary>
         internal N.Matrix4x4 Matriz => N.Matrix4x4.CreateScale(escala) * N.Matrix4x4.CreateFromQuaternion(giro)
