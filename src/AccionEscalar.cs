@@ -64,7 +64,7 @@ public class AccionEscalar : NetworkBehaviour, IEjecutable
     [ServerRpc(RequireOwnership = false)]
     private void EjecutarAccionServerRpc()
     {
-        if (NetworkManager == null || !NetworkManager.IsListening)
+        if (!accionActivada || NetworkManager == null || !NetworkManager.IsListening)
         {
             return;
         }
@@ -79,7 +79,7 @@ public class AccionEscalar : NetworkBehaviour, IEjecutable
 
     private void EjecutarEscalado()
     {
-        StartCoroutine(EscalarConRetraso());
+        StartCoroutine(EscalarConRetraso(objeto.transform, escalaObjetivo));
 
         if (objeto.TryGetComponent<NetworkObject>(out NetworkObject networkObj))
         {
@@ -103,23 +103,24 @@ public class AccionEscalar : NetworkBehaviour, IEjecutable
             return;
         }
 
+        // The server, a host included, already scales in EjecutarEscalado.
+        if (IsServer)
+        {
+            return;
+        }
 
         if (NetworkManager.Singleton.SpawnManager.SpawnedObjects.TryGetValue(netId, out NetworkObject networkObj))
         {
-            // This path starts at once. retraso is only waited for in EscalarConRetraso.
-            StartCoroutine(Escalar(networkObj.transform, nuevaEscala));
+            StartCoroutine(EscalarConRetraso(networkObj.transform, nuevaEscala));
         }
     }
 
-    private System.Collections.IEnumerator EscalarConRetraso()
+    private System.Collections.IEnumerator EscalarConRetraso(Transform objetivo, Vector3 destino)
     {
         if (retraso > 0)
         {
             yield return new WaitForSeconds(retraso);
         }
-        Transform objetivo = objeto.transform;
-        Vector3 destino = escalaObjetivo;
-
 
         StartCoroutine(Escalar(objetivo, destino));
     }

@@ -62,7 +62,7 @@ public class AccionMover : NetworkBehaviour, IEjecutable
     [ServerRpc(RequireOwnership = false)]
     private void EjecutarAccionServerRpc()
     {
-        if (NetworkManager == null || !NetworkManager.IsListening)
+        if (!accionActivada || NetworkManager == null || !NetworkManager.IsListening)
         {
             return;
         }
@@ -75,7 +75,7 @@ public class AccionMover : NetworkBehaviour, IEjecutable
 
     private void EjecutarMovimiento()
     {
-        StartCoroutine(MoverConRetraso());
+        StartCoroutine(MoverConRetraso(objeto.transform, coordenadas, tipoCoordenada == TipoCoordenada.Global));
 
         if (objeto.TryGetComponent<NetworkObject>(out NetworkObject networkObj))
         {
@@ -91,24 +91,24 @@ public class AccionMover : NetworkBehaviour, IEjecutable
     {
         if (NetworkManager == null || !NetworkManager.IsListening) return;
         if (!IsClient && !NetworkManager.IsHost) return;
+        // The server, a host included, already moves it in EjecutarMovimiento.
+        if (IsServer) return;
 
         // Targets not spawned on this peer are ignored here.
         if (NetworkManager.Singleton.SpawnManager.SpawnedObjects.TryGetValue(netId, out NetworkObject networkObj))
         {
-            StartCoroutine(Mover(networkObj.transform, destino, esGlobal));
+            StartCoroutine(MoverConRetraso(networkObj.transform, destino, esGlobal));
         }
     }
 
-    private System.Collections.IEnumerator MoverConRetraso()
+    private System.Collections.IEnumerator MoverConRetraso(Transform objetivo, Vector3 destino, bool esGlobal)
     {
         if (retraso > 0)
         {
             yield return new WaitForSeconds(retraso);
         }
-        Vector3 destino = coordenadas;
-        Transform objetivo = objeto.transform;
 
-        StartCoroutine(Mover(objetivo, destino, tipoCoordenada == TipoCoordenada.Global));
+        StartCoroutine(Mover(objetivo, destino, esGlobal));
     }
 
 

@@ -66,7 +66,7 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
     [ServerRpc(RequireOwnership = false)]
     private void EjecutarAccionServerRpc()
     {
-        if (NetworkManager == null || !NetworkManager.IsListening)
+        if (!accionActivada || NetworkManager == null || !NetworkManager.IsListening)
         {
             return;
         }
@@ -79,14 +79,12 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
 
     private void EjecutarRotacion()
     {
-        StartCoroutine(RotarConRetraso());
+        StartCoroutine(RotarConRetraso(objeto.transform, coordenadas, tipoRotacion == TipoRotacion.Global));
 
         if (objeto.TryGetComponent<NetworkObject>(out NetworkObject networkObj))
         {
             ulong netId = networkObj.NetworkObjectId;
             bool esGlobal = (tipoRotacion == TipoRotacion.Global);
-            // Clients get coordenadas as entered, while the server path passes them through
-            // Quaternion.Euler first.
             RotarObjetoClientRpc(netId, coordenadas, esGlobal);
         }
     }
@@ -97,12 +95,14 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
         if (NetworkManager == null || !NetworkManager.IsListening) return;
 
         if (!IsClient && !NetworkManager.IsHost) return;
+        // The server, a host included, already rotates it in EjecutarRotacion.
+        if (IsServer) return;
 
 
 
         if (NetworkManager.Singleton.SpawnManager.SpawnedObjects.TryGetValue(netId, out NetworkObject networkObj))
         {
-            StartCoroutine(Rotar(networkObj.transform, destinoEuler, esGlobal));
+            StartCoroutine(RotarConRetraso(networkObj.transform, destinoEuler, esGlobal));
         }
     }
 
@@ -111,19 +111,18 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
 
 
 
-    private System.Collections.IEnumerator RotarConRetraso()
+    private System.Collections.IEnumerator RotarConRetraso(Transform objetivo, Vector3 destinoEuler, bool esGlobal)
     {
         if (retraso > 0)
         {
             yield return new WaitForSeconds(retraso);
         }
 
-        Quaternion rotacionObjetivo = Quaternion.Euler(coordenadas);
-        Transform objetivo = objeto.transform;
+        Quaternion rotacionObjetivo = Quaternion.Euler(destinoEuler);
 
         // Round-tripping through Quaternion.Euler gives angles in 0 to 360, e.g. (0, -90, 0)
         // becomes (0, 270, 0).
-        StartCoroutine(Rotar(objetivo, rotacionObjetivo.eulerAngles, tipoRotacion == TipoRotacion.Global));
+        StartCoroutine(Rotar(objetivo, rotacionObjetivo.eulerAngles, esGlobal));
     }
 
     private System.Collections.IEnumerator Rotar(Transform objetivo, Vector3 destinoEuler, bool esGlobal)

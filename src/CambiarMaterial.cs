@@ -39,7 +39,8 @@ public class CambiarMaterial : NetworkBehaviour, IEjecutable
     [ServerRpc(RequireOwnership = false)]
     private void AplicarMaterialServerRpc(ulong netId, int indice)
     {
-        AplicarMaterialClientRpc(netId, indice);
+        if (accionActivada)
+            AplicarMaterialClientRpc(netId, indice);
     }
 
     [ClientRpc]

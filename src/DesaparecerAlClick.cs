@@ -39,7 +39,8 @@ public class DesaparecerAlClick : NetworkBehaviour, IEjecutable
     [ServerRpc(RequireOwnership = false)]
     private void DesaparecerServerRpc()
     {
-        DesaparecerClientRpc();
+        if (accionActivada)
+            DesaparecerClientRpc();
     }
 
     [ClientRpc]

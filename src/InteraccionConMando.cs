@@ -16,6 +16,11 @@ public class InteraccionConMando : NetworkBehaviour
     [SerializeField] private float maxDistanciaRaycast = 5f;
 
     /// <summary>
+    /// XR devices whose trigger was already down last frame, so a held trigger fires once per press.
+    /// </summary>
+    private HashSet<UnityEngine.XR.InputDevice> gatillosPresionados = new HashSet<UnityEngine.XR.InputDevice>();
+
+    /// <summary>
     /// Each peer polls only its own input. Each action decides for itself how it reaches other
     /// players.
     /// </summary>
@@ -38,8 +43,8 @@ public class InteraccionConMando : NetworkBehaviour
 
         // VR: trigger del mando usando XR.InputDevices
         List<UnityEngine.XR.InputDevice> devices = new List<UnityEngine.XR.InputDevice>();
-        // triggerButton reports held, not newly pressed, so the actions run every frame the
-        // trigger stays down while aimed here.
+        // triggerButton reports held, not newly pressed, so gatillosPresionados keeps the triggers
+        // that were already down.
         InputDevices.GetDevices(devices);
 
         foreach (var device in devices)
@@ -47,6 +52,10 @@ public class InteraccionConMando : NetworkBehaviour
             bool triggerPressed;
             if (device.TryGetFeatureValue(UnityEngine.XR.CommonUsages.triggerButton, out triggerPressed) && triggerPressed)
             {
+                // Only the frame the trigger goes down counts, not each frame it stays down.
+                if (!gatillosPresionados.Add(device))
+                    continue;
+
                 // The VR ray starts at the main camera, the headset view, not at the controller.
                 Ray vrRay = new Ray(Camera.main.transform.position, Camera.main.transform.forward);
                 if (Physics.Raycast(vrRay, out RaycastHit hit, maxDistanciaRaycast))
@@ -59,6 +68,10 @@ public class InteraccionConMando : NetworkBehaviour
                         break;
                     }
                 }
+            }
+            else
+            {
+                gatillosPresionados.Remove(device);
             }
         }
     }

@@ -5,7 +5,7 @@ using UnityEngine.InputSystem.XR;
 using Unity.Netcode;
 
 [RequireComponent(typeof(BoxCollider))]
-public class InteraccionRayo : MonoBehaviour
+public class InteraccionRayo : NetworkBehaviour
 {
     [Header("Acciones al interactuar")]
     [Tooltip("Lista de scripts que implementan IEjecutable")]
@@ -88,7 +88,7 @@ public class InteraccionRayo : MonoBehaviour
         foreach (var device in InputSystem.devices)
         {
             // Only controllers that expose an axis named "trigger" are checked.
-            if (device is XRController controller && controller["trigger"] is UnityEngine.InputSystem.Controls.AxisControl trigger)
+            if (device is XRController controller && controller.TryGetChildControl("trigger") is UnityEngine.InputSystem.Controls.AxisControl trigger)
             {
                 float actual = trigger.ReadValue();
                 float anterior = valoresAnteriores.ContainsKey(device) ? valoresAnteriores[device] : 0f;

@@ -22,6 +22,9 @@ namespace UnityEngine.InputSystem
         protected readonly Dictionary<string, InputControl> controles = new Dictionary<string, InputControl>();
 
         public InputControl this[string path] => controles[path];
+
+        /// <summary>The control at path, or null when the device has none.</summary>
+        public InputControl TryGetChildControl(string path) => controles.TryGetValue(path, out InputControl control) ? control : null;
     }
 
     public class Mouse : InputDevice

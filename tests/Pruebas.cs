@@ -56,7 +56,7 @@ public class Pruebas
         GameObject padre = new GameObject("Padre"), hijo = new GameObject("Hijo");
         padre.transform.position = new Vector3(10, 0, 0);
         hijo.transform.SetParent(padre.transform, false);
-        AccionMover global = Escena.Asignar(padre.AddComponent<AccionMover>(), ("objeto", padre), ("coordenadas", new Vector3(0, 0, 4)));
+        AccionMover global = Escena.Asignar(padre.AddComponent<AccionMover>(), ("objeto", padre), ("coordenadas", new Vector3(0, 0, 4)), ("retraso", 0.5f));
         AccionMover local = Escena.Asignar(hijo.AddComponent<AccionMover>(), ("objeto", hijo), ("coordenadas", new Vector3(1, 2, 3)),
             ("tipoCoordenada", AccionMover.TipoCoordenada.Local), ("tiempo", 0f));
         Cargar();
@@ -64,6 +64,8 @@ public class Pruebas
         Escena.Menu(local, Menu);
         Cerca(new Vector3(11, 2, 3), hijo.transform.position);
         Escena.Menu(global, Menu);
+        Escena.Fotograma(0.25f);
+        Cerca(new Vector3(10, 0, 0), padre.transform.position);
         Escena.Fotograma(0.25f, 2);
         Cerca(new Vector3(5, 0, 2), padre.transform.position);
         Escena.Fotograma(0.25f, 2);
@@ -85,7 +87,10 @@ public class Pruebas
 
         Escena.Menu(local, Menu);
         Escena.Menu(global, Menu);
-        Escena.Fotograma(0.25f, 4);
+        // A negative angle turns the short way, as its 0 to 360 form: 90, 135, ... 270.
+        Escena.Fotograma(0.25f);
+        Cerca(new Vector3(0, 135, 0), padre.transform.eulerAngles);
+        Escena.Fotograma(0.25f, 3);
         Cerca(new Vector3(0, 270, 0), padre.transform.eulerAngles);
         Cerca(new Vector3(30, 45, 0), hijo.transform.localEulerAngles);
         Cerca(new Vector3(30, 315, 0), hijo.transform.eulerAngles);
@@ -95,10 +100,12 @@ public class Pruebas
     public void AccionEscalar_alcanza_la_escala_objetivo()
     {
         GameObject objeto = new GameObject("Objeto");
-        AccionEscalar escalar = Escena.Asignar(objeto.AddComponent<AccionEscalar>(), ("objeto", objeto), ("escalaObjetivo", new Vector3(3, 1, 5)));
+        AccionEscalar escalar = Escena.Asignar(objeto.AddComponent<AccionEscalar>(), ("objeto", objeto), ("escalaObjetivo", new Vector3(3, 1, 5)), ("retraso", 0.5f));
         Cargar();
 
         Escena.Menu(escalar, Menu);
+        Escena.Fotograma(0.25f);
+        Cerca(Vector3.one, objeto.transform.localScale);
         Escena.Fotograma(0.25f, 2);
         Cerca(new Vector3(2, 1, 3), objeto.transform.localScale);
         Escena.Fotograma(0.25f, 2);
@@ -176,14 +183,16 @@ public class Pruebas
         Cerca(new Vector3(2, 2, 2), objetivo.transform.localScale);
         Assert.Contains("Warning: El script asignado no implementa IEjecutable: Ajeno", consola.ToString());
 
-        // Held trigger: the headset's ray reaches the target 9.5 units away.
-        objetivo.transform.localScale = Vector3.one;
-        UnityEngine.XR.InputDevices.Conectar().Fijar(UnityEngine.XR.CommonUsages.triggerButton, true);
-        Escena.Fotograma(0.25f);
-        Cerca(Vector3.one, objetivo.transform.localScale);
-        Escena.Asignar(interaccion, ("maxDistanciaRaycast", 10f));
-        Escena.Fotograma(0.25f);
-        Cerca(new Vector3(2, 2, 2), objetivo.transform.localScale);
+        // XR trigger: the headset's ray reaches the target 9.5 units away, once per press.
+        UnityEngine.XR.InputDevice mando = UnityEngine.XR.InputDevices.Conectar();
+        foreach ((float distancia, bool pulsado, bool dispara) in new[] { (5f, true, false), (10f, false, false), (10f, true, true), (10f, true, false) })
+        {
+            objetivo.transform.localScale = Vector3.one;
+            Escena.Asignar(interaccion, ("maxDistanciaRaycast", distancia));
+            mando.Fijar(UnityEngine.XR.CommonUsages.triggerButton, pulsado);
+            Escena.Fotograma(0.25f);
+            Cerca(dispara ? new Vector3(2, 2, 2) : Vector3.one, objetivo.transform.localScale);
+        }
     }
 
     [Fact]
@@ -191,6 +200,7 @@ public class Pruebas
     {
         GameObject objetivo = Caja("Objetivo", Vector3.zero);
         InteraccionRayo rayo = Escena.Asignar(objetivo.AddComponent<InteraccionRayo>(), ("acciones", new List<MonoBehaviour> { Agrandar(objetivo) }));
+        InputSystem.AddDevice<MandoSinGatillo>();
         AxisControl gatillo = (AxisControl)InputSystem.AddDevice<XRController>()["trigger"];
         Mouse raton = InputSystem.AddDevice<Mouse>();
         Cargar();
@@ -208,6 +218,12 @@ public class Pruebas
         objetivo.transform.localScale = Vector3.one;
         rayo.InteractuarDesdeVR();
         Cerca(new Vector3(2, 2, 2), objetivo.transform.localScale);
+    }
+
+    /// <summary>An XR controller that has no control named "trigger".</summary>
+    class MandoSinGatillo : XRController
+    {
+        public MandoSinGatillo() { controles.Remove("trigger"); }
     }
 
     [Fact]
