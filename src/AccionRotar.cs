@@ -17,8 +17,6 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
     [SerializeField] private float tiempo = 1f;
     [SerializeField] private float retraso = 0f;
 
-    private Quaternion rotacionInicial;
-
     public enum TipoRotacion { Global, Local }
 
 
@@ -128,7 +126,6 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
     private System.Collections.IEnumerator Rotar(Transform objetivo, Vector3 destinoEuler, bool esGlobal)
     {
         Vector3 rotacionInicial = esGlobal ? objetivo.eulerAngles : objetivo.localEulerAngles;
-        Vector3 rotacionFinal = destinoEuler;
         float elapsed = 0f;
 
         while (elapsed < tiempo)
@@ -138,7 +135,7 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
 
             // Each Euler axis is interpolated separately in degrees, e.g. y from 0 to 270 passes
             // 135 at t = 0.5.
-            Vector3 rotacionActual = Vector3.Lerp(rotacionInicial, rotacionFinal, t);
+            Vector3 rotacionActual = Vector3.Lerp(rotacionInicial, destinoEuler, t);
 
             if (esGlobal)
             {
@@ -155,11 +152,11 @@ public class AccionRotar : NetworkBehaviour, IEjecutable
         // The final assignment also covers tiempo 0 or less, where the loop is skipped.
         if (esGlobal)
         {
-            objetivo.eulerAngles = rotacionFinal;
+            objetivo.eulerAngles = destinoEuler;
         }
         else
         {
-            objetivo.localEulerAngles = rotacionFinal;
+            objetivo.localEulerAngles = destinoEuler;
         }
     }
 
