@@ -22,7 +22,7 @@ public class CambiarMaterial : NetworkBehaviour, IEjecutable
         {
             // Adds the missing NetworkObject and returns, so this call applies no material; only a
             // later call with a NetworkObject present sends anything.
-            netObj = objeto.AddComponent<NetworkObject>();
+            objeto.AddComponent<NetworkObject>();
             return;
         }
 
