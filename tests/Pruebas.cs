@@ -1,4 +1,4 @@
-// Each job through src/ as a scene joins it: fields set as the scene sets them, the scene loaded,
+// Each test runs src/ as a scene joins it: fields set as the scene sets them, the scene loaded,
 // the host started, frames and input driven.
 using System;
 using System.Collections.Generic;
